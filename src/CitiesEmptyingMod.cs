@@ -153,7 +153,7 @@ namespace CitiesEmptyingMod
                         lineCount++;
                         // Combines the two buffers as whole thousands plus remainder:
                         // m_customBuffer1 = 3 and m_garbageBuffer = 250 give a load of 3250.
-                        int garbageLoad = (int)(buildingData.m_customBuffer1 * 1000)
+                        int garbageLoad = buildingData.m_customBuffer1 * 1000
                             + buildingData.m_garbageBuffer;
                         lineCount++;
                         // The load is capped at capacity so fillValue never exceeds 1. The earlier
